@@ -121,13 +121,14 @@ namespace Snake
 		}
 
 		/// <summary>
-		/// Indices up to UpgradeCount inclusive are accepted; the result is always false.
+		/// Indices up to UpgradeCount inclusive are accepted; returns whether the index was taken.
 		/// </summary>
 		public bool SelectUpgrade(int upgradeIndex)
 		{
 			if ((upgradeIndex >= 0) && (upgradeIndex <= UpgradeCount))
 			{
 				selectedUpgrade = (Upgrade)upgradeIndex;
+				return true;
 			}
 			return false;
 		}
@@ -382,15 +383,14 @@ namespace Snake
 		}
 
 		/// <summary>
-		/// Moves the head to the opposite edge. North and West use height and width themselves, one
-		/// past the last in-bounds index.
+		/// Moves the head to the first or last cell of the opposite edge.
 		/// </summary>
 		public void Transport(int width, int height)
 		{
 			switch (this.Direction)
 			{
 				case Direction.North:
-					body[0] = new Point(Head().X, height);
+					body[0] = new Point(Head().X, height - 1);
 					break;
 				case Direction.East:
 					body[0] = new Point(0, Head().Y);
@@ -399,7 +399,7 @@ namespace Snake
 					body[0] = new Point(Head().X, 0);
 					break;
 				case Direction.West:
-					body[0] = new Point(width, Head().Y);
+					body[0] = new Point(width - 1, Head().Y);
 					break;
 			}
 		}

@@ -94,9 +94,8 @@ namespace Snake
 
             List<Worldevent.Type> multiWins = new List<Worldevent.Type>();
 
-            // Value 0 is scanned too, and with no votes every value ties at zero, so the draw may
-            // pick None.
-            for (int l = 0; l <= 4; l++)
+            // None is no choice of the poll, so only 1 to 4 are scanned.
+            for (int l = 1; l <= 4; l++)
             {
                 buffer = VoteCount((Worldevent.Type)l);
 

@@ -158,8 +158,7 @@ namespace Snake
 			if ((ticks % TicksPerSecond) == 0)
 			{
 				seconds++;
-				// Reset happens once seconds reaches 29, so one extra second runs past SecondsAll.
-				if (seconds > SecondsAll)
+				if (seconds >= SecondsAll)
 				{
 					seconds = 0;
 					ticks = 0;
