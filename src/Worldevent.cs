@@ -124,6 +124,7 @@ namespace Snake
 				seconds = 0;
 				lastData = "";
 				currentEvent = Type.None;
+				EventObject = null;
 			}
 		}
 

@@ -86,6 +86,9 @@ namespace Snake.Tests
 			Assert.True(copy.IsEvent);
 			Assert.Equal(new[] { 1, 0, 2, 0 }, copy.CurrentPoll);
 			Assert.Equal(new Point(2, 2), Assert.Single(((SeekerSnakes)copy.EventObject).Snakes).Head());
+
+			worldevent.Active = false;
+			Assert.Null(worldevent.EventObject);
 		}
 
 		[Fact]
