@@ -22,7 +22,6 @@ namespace Snake
 
 		private List<Snake> snakes = new List<Snake>();
 		private List<LostPart> parts = new List<LostPart>();
-		private int partNr = 0;
 		private Food food = new Food(-1, -1);
 		private Worldevent worldevent = new Worldevent();
 		private WorldEventPoll poll = new WorldEventPoll();
@@ -297,8 +296,7 @@ namespace Snake
 						LostPart part = other.Cut(snake);
 						if (part != null)
 						{
-							partNr++;
-							part.Nr = partNr;
+							part.Nr = parts.Count + 1;
 							parts.Add(part);
 						}
 					}

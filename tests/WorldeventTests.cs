@@ -33,11 +33,7 @@ namespace Snake.Tests
 		[Fact]
 		public void CycleOf28Seconds()
 		{
-			Snake alive = new Snake();
-			alive.Init(new Point(5, 5));
-			Snake dead = new Snake();
-			dead.Dead = true;
-			List<Snake> snakes = new List<Snake> { alive, dead };
+			List<Snake> snakes = new List<Snake>();
 			Worldevent worldevent = new Worldevent();
 			worldevent.Active = true;
 			Assert.True(worldevent.IsPoll);
@@ -47,7 +43,7 @@ namespace Snake.Tests
 				Assert.Equal(tick == 50, worldevent.IsPollEnd);
 				if (worldevent.IsPollEnd)
 				{
-					worldevent.CurrentEvent = Worldevent.Type.SeekerSnakes;
+					worldevent.CurrentEvent = Worldevent.Type.TRON;
 				}
 				Assert.Equal(tick < 50, worldevent.IsPoll);
 				Assert.Equal(tick >= 50 && tick < 80, worldevent.IsCountDown);
