@@ -170,9 +170,10 @@ namespace Snake
 
 		private bool Key(Keys key)
 		{
-			if (arrows.Contains(key))
+			int arrow = Array.IndexOf(arrows, key);
+			if (arrow >= 0)
 			{
-				Send(DataIdentifier.Aktion, Array.IndexOf(arrows, key).ToString());
+				Send(DataIdentifier.Aktion, arrow.ToString());
 				return true;
 			}
 			switch (key)
