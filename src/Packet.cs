@@ -65,13 +65,13 @@ namespace Snake
 		}
 
 		/// <summary>
-		/// Undoes GetSerialize; a letter before any absolute point is taken relative to (0,0), and
-		/// an unparsable entry repeats the previous point.
+		/// Undoes GetSerialize, so an empty string gives an empty list; a letter before any absolute
+		/// point is taken relative to (0,0), and an unparsable entry repeats the previous point.
 		/// </summary>
 		public static void SetSerialize(ref List<Point> points, ref string listdata)
 		{
 			points.Clear();
-			string[] data = listdata.Split('°');
+			string[] data = listdata.Split(new char[] { '°' }, StringSplitOptions.RemoveEmptyEntries);
 			Point pt = Point.Empty;
 			Point oldpt = Point.Empty;
 			for (int i = 0; i < data.Length; i++)
