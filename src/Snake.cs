@@ -313,25 +313,25 @@ namespace Snake
 				tokens++; //Upgrades sind im 1s-Rythmus zu sammeln.
 			}
 
-			Point PreviousShift = new Point(Head().X, Head().Y);
+			Point newHead = Head();
 			switch (direction)
 			{
 				case Direction.North:
-					PreviousShift.Y--;
+					newHead.Y--;
 					break;
 				case Direction.East:
-					PreviousShift.X++;
+					newHead.X++;
 					break;
 				case Direction.South:
-					PreviousShift.Y++;
+					newHead.Y++;
 					break;
 				case Direction.West:
-					PreviousShift.X--;
+					newHead.X--;
 					break;
 			}
 			// New head goes first; the tail is only kept while growth is pending and the body has
 			// at most 100 cells.
-			body.Insert(0, PreviousShift);
+			body.Insert(0, newHead);
 			if ((growCount > 0) && (body.Count <= 100)) //maximale Schlangenlänge
 			{
 				growCount--;
