@@ -141,13 +141,13 @@ namespace Snake
 				EventObject = CreateCurrentEventObject();
 				if (EventObject is SeekerSnakes)
 				{
-					SeekerSnakes sss = (SeekerSnakes)EventObject;
+					SeekerSnakes seekers = (SeekerSnakes)EventObject;
 					// Each living player gets a hunter assigned to it.
 					foreach (Snake snake in snakes)
 					{
 						if (!snake.Dead)
 						{
-							sss.Add(snake);
+							seekers.Add(snake);
 						}
 					}
 				}
@@ -177,9 +177,9 @@ namespace Snake
 		public bool GetData(out string data)
 		{
 			data = Serialize();
-			bool equal = !data.Equals(lastData);
+			bool changed = !data.Equals(lastData);
 			lastData = data;
-			return equal;
+			return changed;
 		}
 
 		public string Serialize()
