@@ -12,7 +12,7 @@ namespace Snake
 		private int height = 50;
 
 		public Snake Target;
-		private int behave1 = 10;
+		private int turnRarity = 10;
 
 		private Random rng = new Random();
 
@@ -133,19 +133,19 @@ namespace Snake
 				}
 				else
 				{
-					// Random turns toward a target ahead; each one raises behave1 so further turns
-					// grow rarer until a reset to 10.
-					if ((yd > 0) && (xd > 0) && (vr > 1) && (rng.Next(behave1) <= 1))
+					// Random turns toward a target ahead; each one raises turnRarity so further
+					// turns grow rarer until a reset to 10.
+					if ((yd > 0) && (xd > 0) && (vr > 1) && (rng.Next(turnRarity) <= 1))
 					{
 						TurnLeft();
-						behave1 += 10;
+						turnRarity += 10;
 					}
 					else
 					{
-						if ((yd > 0) && (xd < 0) && (vl > 1) && (rng.Next(behave1) <= 1))
+						if ((yd > 0) && (xd < 0) && (vl > 1) && (rng.Next(turnRarity) <= 1))
 						{
 							TurnRight();
-							behave1 += 10;
+							turnRarity += 10;
 						}
 						else
 						{
@@ -153,7 +153,7 @@ namespace Snake
 							{
 								if ((vr > 1) || (vl > 1))
 								{
-									behave1 = 10;
+									turnRarity = 10;
 									if (xd > 0)
 									{
 										if (vr > 1)
