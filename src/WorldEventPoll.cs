@@ -88,7 +88,7 @@ namespace Snake
 
         public Worldevent.Type Evaluate()
         {
-            int buffer = 0, count = 0, multi = 0;
+            int typeCount = 0, count = 0;
 
             Worldevent.Type mostVotes = Worldevent.Type.None;
 
@@ -97,20 +97,18 @@ namespace Snake
             // None is no choice of the poll, so only 1 to 4 are scanned.
             for (int l = 1; l <= 4; l++)
             {
-                buffer = VoteCount((Worldevent.Type)l);
+                typeCount = VoteCount((Worldevent.Type)l);
 
                 // A strictly higher count restarts the tie list; an equal count joins it, so ties
                 // are kept in enum order.
-                if (buffer > count)
+                if (typeCount > count)
                 {
-                    multi = 1;
-                    count = buffer;
+                    count = typeCount;
                     multiWins.Clear();
                     multiWins.Add((Worldevent.Type)l);
                 }
-                else if (buffer == count)
+                else if (typeCount == count)
                 {
-                    multi++;
                     multiWins.Add((Worldevent.Type)l);
                 }
             }
