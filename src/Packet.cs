@@ -227,7 +227,7 @@ namespace Snake
 			}
 			else
 			{
-				data.AddRange(BitConverter.GetBytes((int)0));
+				data.AddRange(BitConverter.GetBytes(0));
 			}
 			return data.ToArray();
 		}
