@@ -65,8 +65,9 @@ namespace Snake
 		}
 
 		/// <summary>
-		/// Undoes GetSerialize, so an empty string gives an empty list; a letter before any absolute
-		/// point is taken relative to (0,0), and an unparsable entry repeats the previous point.
+		/// Undoes GetSerialize; empty entries are skipped, so an empty string gives an empty list. A
+		/// letter before any absolute point is taken relative to (0,0), and any other unparsable
+		/// entry repeats the previous point.
 		/// </summary>
 		public static void SetSerialize(ref List<Point> points, ref string listdata)
 		{
